@@ -119,6 +119,7 @@ public class Character : MonoBehaviour
 
             balloonCount++;
             GameObject balloon = Instantiate(balloonPrefab, this.gameObject.transform, false);
+            balloon.GetComponent<SpriteRenderer>().color = balloonColor;
             balloon.GetComponent<SpringJoint2D>().connectedBody = this.gameObject.GetComponent<Rigidbody2D>();
             balloon.GetComponent<SpringJoint2D>().distance = Random.Range(0.05f, 0.3f);
             balloon.transform.localPosition = new Vector2(Random.Range(-0.2f, 0.2f), 0.3f);

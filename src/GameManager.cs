@@ -29,6 +29,7 @@ public class GameManager : MonoBehaviour
         gameSave = new GameSave();
 
         LoadGame();
+        CheckInternet();
 
         SceneManager.LoadScene(1);
     }

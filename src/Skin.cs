@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Skin : MonoBehaviour
+{
+    public int id;
+    public bool locked;
+}
