@@ -95,10 +95,11 @@ namespace UnityEngine
         public static GameObject Find(string name)
         {
             string[] parts = name.Split('/');
-            GameObject found = Engine.Live().FirstOrDefault(g => g.name == parts[0] && (parts.Length == 1 || g.transform.parent == null));
+            List<GameObject> live = Engine.Live();
+            GameObject found = live.FirstOrDefault(g => g.name == parts[0] && (parts.Length == 1 || g.transform.parent == null));
             for (int i = 1; i < parts.Length && found != null; i++)
             {
-                found = Engine.Live().FirstOrDefault(g => g.name == parts[i] && g.transform.parent == found.transform);
+                found = live.FirstOrDefault(g => g.name == parts[i] && g.transform.parent == found.transform);
             }
             return found;
         }
