@@ -144,7 +144,7 @@ public class Character : MonoBehaviour
         GetComponent<Rigidbody2D>().mass = balloonCount;
         GetComponent<Rigidbody2D>().gravityScale = 0.9f - (balloonCount - 1) * 0.02f;
 
-        if (balloonCount < 1)
+        if (balloonCount < 1 && alive)
         {
             alive = false;
             StartCoroutine(Lose());
@@ -267,7 +267,7 @@ public class Character : MonoBehaviour
 
     void OnCollisionEnter2D(Collision2D collision)
     {
-        if(collision.collider.tag == "Enemy" || collision.collider.tag == "EnemyMoving")
+        if(alive && (collision.collider.tag == "Enemy" || collision.collider.tag == "EnemyMoving"))
         {
             SpringJoint2D[] joints = GetComponentsInChildren<SpringJoint2D>();
             foreach(SpringJoint2D joint in joints)

@@ -105,6 +105,7 @@ public class CustomHighscores : MonoBehaviour
         {
             print("There was an error posting the high score: " + hs_post.error);
         }
+        hs_post.Dispose();
 
         StartCoroutine(GetScores());
 
@@ -126,6 +127,7 @@ public class CustomHighscores : MonoBehaviour
             highscores = www.downloadHandler.text;
             StringToList();
         }
+        www.Dispose();
 
         downloading = false;
     }

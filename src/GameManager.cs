@@ -71,7 +71,7 @@ public class GameManager : MonoBehaviour
         if (File.Exists(Application.persistentDataPath + "/save.sav"))
         {
             BinaryFormatter bf = new BinaryFormatter();
-            FileStream file = File.Open(Application.persistentDataPath + "/save.sav",
+            using FileStream file = File.Open(Application.persistentDataPath + "/save.sav",
             FileMode.Open);
 
             gameSave = (GameSave)bf.Deserialize(file);

@@ -12,7 +12,7 @@ namespace UnityEngine.Networking
         public string text;
     }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         string url;
         public bool chunkedTransfer;
@@ -20,6 +20,8 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler = new DownloadHandler();
 
         public UnityWebRequest(string url) => this.url = url;
+
+        public void Dispose() { }
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri);
 
