@@ -98,14 +98,12 @@ public class GameManager : MonoBehaviour
             gold = 0;
             activeSkin = skins[0];
 
-            int i = 0;
             foreach (GameObject skin in skins)
             {
                 if (skin.GetComponent<Skin>().id != 0)
                 {
                     skin.GetComponent<Skin>().locked = true;
                 }
-                ++i;
             }
 
             File.Delete(Application.persistentDataPath + "/save.sav");
